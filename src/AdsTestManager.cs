@@ -12,6 +12,7 @@ public class AdsTestManager : MonoBehaviour {
         // Hands this object to the ad manager as its canvas, so the component must sit on the UI
         // root it should draw on.
         AdsManager.Instance.SetCanvas(gameObject);
+        AdsManager.Instance.OnItemPurchased += Instance_OnItemPurchased;
 	}
 	
     public void ShowBanner()
@@ -89,9 +90,6 @@ public class AdsTestManager : MonoBehaviour {
 
     public void PurchaseProduct(string InAppID)
     {
-        // Subscribes on every call, so repeated purchases add duplicate handlers and each later
-        // result is logged once per earlier call.
-        AdsManager.Instance.OnItemPurchased += Instance_OnItemPurchased;
        AdsManager.Instance.PurchaseProduct(InAppID);
     }
 
