@@ -7,25 +7,12 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 SceneManager.buildScenes.AddRange(new[] { "Assets/Scenes/Menu.unity", "Assets/Scenes/Gameplay.unity" });
 
-AdsManager ads = new GameObject("AdsManager").AddComponent<AdsManager>();
-// Blank placeholders for the pop-up prefabs, whose art is not here.
-ads.rateUsPopUp = new GameObject("RateUsPopUp");
-ads.removeAdsPopUp = new GameObject("RemoveAdsPopUp");
-new GameObject("ServerManager").AddComponent<ServerManager>().accountKey = args.Length > 0 ? args[0] : "";
-
-GameObject canvas = new GameObject("Canvas");
-MonoBehaviour[] buttons = { canvas.AddComponent<AdsTestManager>(), canvas.AddComponent<LoadingAdsManager>() };
-LoadingAdsManager loading = (LoadingAdsManager)buttons[1];
-GameObject percentage = new GameObject("LoadingPercentage");
-percentage.transform.parent = canvas.transform;
-loading.LoadingPercentage = percentage.AddComponent<Text>();
-GameObject filler = new GameObject("LoadingFiller");
-filler.transform.parent = canvas.transform;
-loading.LoadingFiller = filler.AddComponent<Image>();
+GameScene scene = new GameScene(args.Length > 0 ? args[0] : "");
+LoadingAdsManager loading = scene.Loading;
+MonoBehaviour[] buttons = { scene.Panel, loading };
 
 string shown = null;
 RunFrames();

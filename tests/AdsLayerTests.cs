@@ -120,9 +120,10 @@ public class AdsLayerTests : IClassFixture<AdsApiServer>, IDisposable
         Game.Press(game.Panel.ShowRateUsDialog);
         Game.Press(game.Panel.ShowRemoveAdsDialog);
 
-        Assert.Equal(2, game.Canvas.transform.childCount);
-        Assert.Equal("RateUsPopUp(Clone)", game.Canvas.transform.GetChild(0).gameObject.name);
-        Assert.Equal("RemoveAdsPopUp(Clone)", game.Canvas.transform.GetChild(1).gameObject.name);
+        // After the loading text and fill bar.
+        Assert.Equal(4, game.Canvas.transform.childCount);
+        Assert.Equal("RateUsPopUp(Clone)", game.Canvas.transform.GetChild(2).gameObject.name);
+        Assert.Equal("RemoveAdsPopUp(Clone)", game.Canvas.transform.GetChild(3).gameObject.name);
     }
 
     LoadingAdsManager LoadingScreen()

@@ -53,29 +53,18 @@ public sealed class AdsApiServer : IDisposable
     public void Dispose() => process.Kill();
 }
 
-/// <summary>The game's scene as the example builds it, started and run until its requests are done.</summary>
-public class Game
+/// <summary>The example's scene for the account "demo", started and run until its requests are done.</summary>
+public class Game : GameScene
 {
-    public readonly AdsManager Ads;
-    public readonly AdsTestManager Panel;
-    public readonly LoadingAdsManager Loading;
-    public readonly GameObject Canvas = new GameObject("Canvas");
     public readonly string StartLog;
 
-    public Game(string mainHost, string fallBackHost, string cacheFolder)
+    // ServerManager reads the settings in Start, on the first frame.
+    public Game(string mainHost, string fallBackHost, string cacheFolder) : base("demo")
     {
         AdsMediation.MainHost = mainHost;
         AdsMediation.FallBackHost = fallBackHost;
         Application.persistentDataPath = cacheFolder;
         ServerManager.isECPMAccessed = false;
-        Ads = new GameObject("AdsManager").AddComponent<AdsManager>();
-        Ads.rateUsPopUp = new GameObject("RateUsPopUp");
-        Ads.removeAdsPopUp = new GameObject("RemoveAdsPopUp");
-        new GameObject("ServerManager").AddComponent<ServerManager>().accountKey = "demo";
-        Panel = Canvas.AddComponent<AdsTestManager>();
-        Loading = Canvas.AddComponent<LoadingAdsManager>();
-        Loading.LoadingPercentage = new GameObject("LoadingPercentage").AddComponent<UnityEngine.UI.Text>();
-        Loading.LoadingFiller = new GameObject("LoadingFiller").AddComponent<UnityEngine.UI.Image>();
         StartLog = Press(() => { });
     }
 
