@@ -93,6 +93,11 @@ public class AdsTestManager : MonoBehaviour {
        AdsManager.Instance.PurchaseProduct(InAppID);
     }
 
+    void OnDestroy()
+    {
+        AdsManager.Instance.OnItemPurchased -= Instance_OnItemPurchased;
+    }
+
     private void Instance_OnItemPurchased(bool _result, string _productID)
     { 
         Debug.Log("Purchaed " + _productID);

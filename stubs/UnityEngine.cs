@@ -24,6 +24,16 @@ namespace UnityEngine
             clone.transform.parent = parent;
             return clone;
         }
+
+        // Calls OnDestroy on the object's behaviours, which then leave the frame loop.
+        public static void Destroy(Object obj)
+        {
+            foreach (MonoBehaviour behaviour in Engine.behaviours.FindAll(b => b == obj || b.gameObject == obj))
+            {
+                Engine.behaviours.Remove(behaviour);
+                behaviour.Call("OnDestroy");
+            }
+        }
     }
 
     public class GameObject : Object

@@ -110,6 +110,9 @@ public class AdsLayerTests : IClassFixture<AdsApiServer>, IDisposable
             Assert.Single(log.Split('\n'), line => line.StartsWith("Purchaed remove_ads"));
         }
         Assert.Equal(new[] { "False remove_ads", "False remove_ads" }, answers);
+
+        UnityEngine.Object.Destroy(game.Canvas);
+        Assert.DoesNotContain("Purchaed", Game.Press(() => game.Ads.PurchaseProduct("coins")));
     }
 
     [Fact]
