@@ -83,22 +83,22 @@ public class ServerManager : MonoBehaviour {
             print(www.text);
             // Fields missing from "UserApp" come back from SimpleJSON as null, so they reach the
             // cache and the ad manager as nulls.
-            JSONNode UnityAdsResponse = JSON.Parse(www.text);
-            root_obj.AdmobAppId = (string)UnityAdsResponse["UserApp"]["AdmobAppId"];
-            root_obj.AdmobBanner = (string)UnityAdsResponse["UserApp"]["AdmobBanner"];
-            root_obj.AdmobInterstitials = (string)UnityAdsResponse["UserApp"]["AdmobInterstitials"];
-            root_obj.UnityAddKey = (string)UnityAdsResponse["UserApp"]["UnityAddKey"];
-            root_obj.VungleAPlKey = (string)UnityAdsResponse["UserApp"]["VungleAPlKey"];
-            root_obj.VungleInterstitialReplacement = (string)UnityAdsResponse["UserApp"]["InterstitialsPlacementId"];
-            root_obj.VungleRewardedReplacement = (string)UnityAdsResponse["UserApp"]["RewardedPlacementId"];
-            root_obj.AdColonyAppId = (string)UnityAdsResponse["UserApp"]["AdColonyAPPId"];
-            root_obj.AdColonyInterstitialZoneId = (string)UnityAdsResponse["UserApp"]["InterstitialsZoneId"];
-            root_obj.AdColonyRewardedZoneId = (string)UnityAdsResponse["UserApp"]["RewardedZoneId"];
-            root_obj.ApplovinSDkKey = (string)UnityAdsResponse["UserApp"]["ApplovinSDkKey"];
-            root_obj.CBAppId = (string)UnityAdsResponse["UserApp"]["CBAppId"];
-            root_obj.CBAppSignature = (string)UnityAdsResponse["UserApp"]["CBAppSignature"];
-            root_obj.Base64Key = (string)UnityAdsResponse["UserApp"]["Base64Key"];
-            root_obj.GameBundleId = (string)UnityAdsResponse["UserApp"]["GameBundleId"];
+            JSONNode AdsIdsResponse = JSON.Parse(www.text);
+            root_obj.AdmobAppId = (string)AdsIdsResponse["UserApp"]["AdmobAppId"];
+            root_obj.AdmobBanner = (string)AdsIdsResponse["UserApp"]["AdmobBanner"];
+            root_obj.AdmobInterstitials = (string)AdsIdsResponse["UserApp"]["AdmobInterstitials"];
+            root_obj.UnityAddKey = (string)AdsIdsResponse["UserApp"]["UnityAddKey"];
+            root_obj.VungleAPlKey = (string)AdsIdsResponse["UserApp"]["VungleAPlKey"];
+            root_obj.VungleInterstitialReplacement = (string)AdsIdsResponse["UserApp"]["InterstitialsPlacementId"];
+            root_obj.VungleRewardedReplacement = (string)AdsIdsResponse["UserApp"]["RewardedPlacementId"];
+            root_obj.AdColonyAppId = (string)AdsIdsResponse["UserApp"]["AdColonyAPPId"];
+            root_obj.AdColonyInterstitialZoneId = (string)AdsIdsResponse["UserApp"]["InterstitialsZoneId"];
+            root_obj.AdColonyRewardedZoneId = (string)AdsIdsResponse["UserApp"]["RewardedZoneId"];
+            root_obj.ApplovinSDkKey = (string)AdsIdsResponse["UserApp"]["ApplovinSDkKey"];
+            root_obj.CBAppId = (string)AdsIdsResponse["UserApp"]["CBAppId"];
+            root_obj.CBAppSignature = (string)AdsIdsResponse["UserApp"]["CBAppSignature"];
+            root_obj.Base64Key = (string)AdsIdsResponse["UserApp"]["Base64Key"];
+            root_obj.GameBundleId = (string)AdsIdsResponse["UserApp"]["GameBundleId"];
             AdsManager.Instance.SetEvent("Main URL Accessed, Saving Ids to Local XML");
             // Save runs before SetAdsIds, so the cache always holds the latest server values, even
             // if later steps throw.
