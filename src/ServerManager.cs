@@ -183,38 +183,30 @@ public class ServerManager : MonoBehaviour {
     private string UTF8ByteArrayToString(byte[] characters)
     {
         UTF8Encoding encoding = new UTF8Encoding();
-        string constructedString = encoding.GetString(characters);
-        return constructedString;   
+        return encoding.GetString(characters);
     }
 
     private byte[] StringToUTF8ByteArray(string pXmlString)
     {
         UTF8Encoding encoding = new UTF8Encoding();
-        byte[] byteArray = encoding.GetBytes(pXmlString);
-        return byteArray;
+        return encoding.GetBytes(pXmlString);
     }
 
     private string SerializeObject(object pObject)
     {
-        string XmlizedString = null;
         MemoryStream memoryStream = new MemoryStream();
         // The serializer is fixed to Data, so only Data instances can go through this method.
         XmlSerializer xs = new XmlSerializer(typeof(Data));
         XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
         xs.Serialize(xmlTextWriter, pObject);
-        // Takes the written bytes from the writer's stream; UTF-8 with a declaration, read back in
-        // DeserializeObject.
-        memoryStream = (MemoryStream)xmlTextWriter.BaseStream;
-        XmlizedString = UTF8ByteArrayToString(memoryStream.ToArray());
-
-        return XmlizedString;
+        // The written bytes are UTF-8 with a declaration, read back in DeserializeObject.
+        return UTF8ByteArrayToString(memoryStream.ToArray());
     }  
 
     private object DeserializeObject(string pXmlizedString)
     {
         XmlSerializer xs = new XmlSerializer(typeof(Data));
         MemoryStream memoryStream = new MemoryStream(StringToUTF8ByteArray(pXmlizedString));
-        XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
         // Deserialises straight from the memory stream; malformed or foreign XML throws here and
         // stops the caller.
         return xs.Deserialize(memoryStream);
@@ -251,9 +243,8 @@ public class ServerManager : MonoBehaviour {
            return;
        }
        StreamReader r = File.OpenText(_FileLocation + "\\" + _FileName);  
-       string _info = r.ReadToEnd();  
+       _data = r.ReadToEnd();  
        r.Close();  
-       _data = _info;  
     }
 
     /// <summary>
@@ -289,7 +280,7 @@ public class ServerManager : MonoBehaviour {
     public void LoadAdsIDs()
     { 
         LoadXML();  
-        if(_data.ToString() != string.Empty)
+        if(_data != string.Empty)
         {
             myData = (Data)DeserializeObject(_data);
             root_obj.GameBundleId = myData.GameBundleId;
